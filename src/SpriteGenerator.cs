@@ -105,6 +105,7 @@ public class SpriteGenerator : MonoBehaviour {
 		}
 
 		//Load background
+		currentBg = PlayerPrefs.GetInt ("currentBG");
 		bgRend.sprite = bgs[currentBg];
 
 		//Deactivate all other menus
@@ -429,12 +430,13 @@ public class SpriteGenerator : MonoBehaviour {
 
 		//Timer setup
 		isPuzzleDone = false;
-		// On a fresh start, dificult keeps whatever value was last assigned elsewhere. Only a
-		// continue restores it from the saved value.
+		// A fresh start takes dificult from the slider, which holds its square. A continue
+		// restores the saved value.
 		if (isContinue) {
 			dificult = PlayerPrefs.GetInt (selectedImage + "LastDiff");
 			timer = TimeSpan.FromSeconds (PlayerPrefs.GetInt (selectedImage + "LastTimer"));
 		} else {
+			dificult = Mathf.RoundToInt (Mathf.Sqrt (diffSlider.value));
 			timer = new TimeSpan (0, 0, 0);
 		}
 
