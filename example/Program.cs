@@ -16,8 +16,7 @@ public static class Program {
 		"unlockMenu unlockPriceGemDisplay unlockForGemsButton unlockForVideoButton",
 		"gameMenu timerDisplay preview gameSettingsMenu",
 		"gameSettingsMenu previewCheck fullPreviewCheck edgesCheck musicOnToggleGame effecsOnToggleGame",
-		"puzzleDoneMenu puzzleDoneImage",
-		"gemsWonMenu gemsWonGemDisplay"
+		"puzzleDoneMenu puzzleDoneImage gemsWonGemDisplay"
 	};
 
 	public static SpriteGenerator game;
