@@ -225,7 +225,7 @@ public class GameTests : IDisposable {
 		Do ("wait 3");
 		Place (Piece (0));
 		Do ("drag 1 5 5");
-		float turn = Piece (1).transform.eulerAngles.z;
+		Transform left = Piece (1).transform;
 		Printed ();
 		Do ("CloseGameMenu");
 		Assert.Contains ("activity: ShowInterstitial", Printed ());
@@ -236,8 +236,8 @@ public class GameTests : IDisposable {
 		Do ("StartGame True");
 		Assert.Equal (9, PieceGenerator.pieces.Count);
 		Assert.True (Piece (0).inPlace);
-		Assert.Equal (new Vector2 (5, 5), (Vector2)Piece (1).transform.position);
-		Assert.Equal (turn, Piece (1).transform.eulerAngles.z);
+		Assert.Equal (left.position, Piece (1).transform.position);
+		Assert.Equal (left.eulerAngles, Piece (1).transform.eulerAngles);
 		Assert.Equal ("00:05", game.timerDisplay.text);
 	}
 
