@@ -120,6 +120,10 @@ public static class Program {
 			}
 			break;
 		default: //a button
+			if (line == "UnlockImage False" && !game.unlockForGemsButton.interactable) {
+				Console.WriteLine ("the button can't be pressed");
+				return;
+			}
 			MethodInfo method = typeof (SpriteGenerator).GetMethod (words [0]);
 			if (method == null) {
 				Console.WriteLine ("no such button: " + words [0]);

@@ -118,6 +118,8 @@ public class GameTests : IDisposable {
 		Assert.True (game.unlockMenu.activeSelf);
 		Assert.Equal ("40", game.unlockPriceGemDisplay.text);
 		Assert.False (game.unlockForGemsButton.interactable);
+		Do ("UnlockImage False");
+		Assert.Equal ("15", game.mainMenuGemDisplay.text);
 		PlayerPrefs.SetInt ("gems", 45);
 		Restart ();
 		Do ("SelectImage 10");
