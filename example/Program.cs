@@ -36,7 +36,7 @@ public static class Program {
 	public static void Start(){
 		PlayerLoop.Reset ();
 
-		GameObject controller = new GameObject ("Controller");
+		GameObject controller = new GameObject ("Controller"); //the activity answers to this name
 		game = controller.AddComponent<SpriteGenerator> ();
 		controller.AddComponent<PieceGenerator> ();
 		game.assetScr = controller.AddComponent<AssetsScript> ();

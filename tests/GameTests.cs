@@ -50,6 +50,11 @@ public class GameTests : IDisposable {
 		return game.mainMenuHolder.GetChild (image).Find ("TimerHolder");
 	}
 
+	// the best dificulty (0) or time (1) on image 3's menu entry
+	string Best (int line) {
+		return TimerHolder (3).GetChild (line).GetComponent<UnityEngine.UI.Text> ().text;
+	}
+
 	void Upright (DragScript piece) {
 		while (piece.transform.eulerAngles.z != 0) {
 			Do ("tap " + piece.gameObject.name);
@@ -208,17 +213,17 @@ public class GameTests : IDisposable {
 		Assert.True (game.mainMenu.activeSelf);
 		Restart ();
 		Assert.Equal ("19", game.mainMenuGemDisplay.text);
-		Assert.Equal ("4", TimerHolder (3).GetChild (0).GetComponent<UnityEngine.UI.Text> ().text);
-		Assert.Equal ("00:06", TimerHolder (3).GetChild (1).GetComponent<UnityEngine.UI.Text> ().text);
+		Assert.Equal ("4", Best (0));
+		Assert.Equal ("00:06", Best (1));
 		// a lower difficulty keeps the record; the same one in less time beats it
 		Play (3, 1);
 		Solve ();
 		Do ("PlayNextPuzzle");
-		Assert.Equal ("00:06", TimerHolder (3).GetChild (1).GetComponent<UnityEngine.UI.Text> ().text);
+		Assert.Equal ("00:06", Best (1));
 		Play (3, 4);
 		Solve ();
-		Assert.Equal ("4", TimerHolder (3).GetChild (0).GetComponent<UnityEngine.UI.Text> ().text);
-		Assert.Equal ("00:01", TimerHolder (3).GetChild (1).GetComponent<UnityEngine.UI.Text> ().text);
+		Assert.Equal ("4", Best (0));
+		Assert.Equal ("00:01", Best (1));
 	}
 
 	[Fact]
