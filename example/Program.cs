@@ -155,13 +155,13 @@ public static class Program {
 			return;
 		}
 		string line = indent + go.name;
-		if (go.GetComponent<Text> () != null) {
-			line += " \"" + go.GetComponent<Text> ().text + "\"";
+		if (go.GetComponent<Text> () is Text text) {
+			line += " \"" + text.text + "\"";
 		}
-		if (go.GetComponent<Slider> () != null) {
-			line += " " + go.GetComponent<Slider> ().value;
+		if (go.GetComponent<Slider> () is Slider slider) {
+			line += " " + slider.value;
 		}
-		if (go.GetComponent<Button> () != null && !go.GetComponent<Button> ().interactable) {
+		if (go.GetComponent<Button> () is Button button && !button.interactable) {
 			line += " (can't be pressed)";
 		}
 		SpriteRenderer renderer = go.GetComponent<SpriteRenderer> ();
