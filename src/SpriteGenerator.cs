@@ -434,14 +434,14 @@ public class SpriteGenerator : MonoBehaviour {
 		// restores the saved value.
 		if (isContinue) {
 			dificult = PlayerPrefs.GetInt (selectedImage + "LastDiff");
-			timer = TimeSpan.FromSeconds (PlayerPrefs.GetInt (selectedImage + "LastTimer"));
+			timer = TimeSpan.FromSeconds (PlayerPrefs.GetInt (selectedImage + "LastTimer") - 1);
 		} else {
 			dificult = Mathf.RoundToInt (Mathf.Sqrt (diffSlider.value));
-			timer = new TimeSpan (0, 0, 0);
+			timer = new TimeSpan (0, 0, -1);
 		}
 
-		// The first tick fires immediately, so the display starts one second past the loaded time.
-		// A resumed 90 s puzzle shows 01:31 at once.
+		// The first tick fires immediately and shows the loaded time, so the timer starts one second
+		// before it. A resumed 90 s puzzle shows 01:30 at once.
 		InvokeRepeating ("TimerTick", 0f, 1f);
 
 		//edges
@@ -553,7 +553,7 @@ public class SpriteGenerator : MonoBehaviour {
 
 		PlayerPrefs.DeleteKey (selectedImage + "LastDiff");
 		//Remember rotation for next time
-		PlayerPrefs.SetInt (selectedImage + "useRotation", 0);
+		PlayerPrefs.SetInt (selectedImage + "useRotation", useRotation ? 0 : 1);
 
 		//Do the math for highest dificulties and timers
 		if (PlayerPrefs.GetInt ("highestDif" + selectedImage) < dificult) { //setting the initial values
@@ -706,14 +706,18 @@ public class SpriteGenerator : MonoBehaviour {
 		Texture2D snap = new Texture2D(512, 512);
 		snap.ReadPixels(new Rect(0, 0, renderTexture.width, renderTexture.height), 0, 0);
 		snap.Apply();
+		RenderTexture.active = null;
+		RenderTexture.ReleaseTemporary (renderTexture);
 
 		shareName = "JigsawPuzzle_" + assetScr.importedSet.name + "_" + selectedImage.ToString();
 
-		// The PNG bytes are decoded on the Java side into an Android Bitmap.
-		AndroidJavaObject bitmap = Texture2DToAndroidBitmap(snap);
-		// This step is not guarded by Application.isEditor. obj_Activity is assigned only on
-		// device.
-		obj_Activity.Call("createDirectoryAndSaveFile", bitmap,shareName);
+		if (!Application.isEditor) { //only if its runing on some device
+			// The PNG bytes are decoded on the Java side into an Android Bitmap.
+			AndroidJavaObject bitmap = Texture2DToAndroidBitmap(snap);
+			obj_Activity.Call("createDirectoryAndSaveFile", bitmap,shareName);
+			bitmap.Dispose ();
+		}
+		Destroy (snap);
 	}
 
 	public static AndroidJavaObject Texture2DToAndroidBitmap (Texture2D texture2D)

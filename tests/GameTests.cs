@@ -169,7 +169,7 @@ public class GameTests : IDisposable {
 		Assert.True (game.gameMenu.activeSelf && game.preview.activeSelf);
 		Assert.Equal (.3f, game.puzzleGrid.GetChild (0).GetComponent<SpriteRenderer> ().color.a);
 		Do ("wait 5");
-		Assert.Equal ("00:06", game.timerDisplay.text);
+		Assert.Equal ("00:05", game.timerDisplay.text);
 	}
 
 	[Fact]
@@ -214,16 +214,16 @@ public class GameTests : IDisposable {
 		Restart ();
 		Assert.Equal ("19", game.mainMenuGemDisplay.text);
 		Assert.Equal ("4", Best (0));
-		Assert.Equal ("00:06", Best (1));
+		Assert.Equal ("00:05", Best (1));
 		// a lower difficulty keeps the record; the same one in less time beats it
 		Play (3, 1);
 		Solve ();
 		Do ("PlayNextPuzzle");
-		Assert.Equal ("00:06", Best (1));
+		Assert.Equal ("00:05", Best (1));
 		Play (3, 4);
 		Solve ();
 		Assert.Equal ("4", Best (0));
-		Assert.Equal ("00:01", Best (1));
+		Assert.Equal ("00:00", Best (1));
 	}
 
 	[Fact]
@@ -245,7 +245,7 @@ public class GameTests : IDisposable {
 		Assert.True (Piece (0).inPlace);
 		Assert.Equal (left.position, Piece (1).transform.position);
 		Assert.Equal (left.eulerAngles, Piece (1).transform.eulerAngles);
-		Assert.Equal ("00:05", game.timerDisplay.text);
+		Assert.Equal ("00:03", game.timerDisplay.text);
 	}
 
 	[Fact]

@@ -55,6 +55,10 @@ namespace UnityEngine {
 			return new RenderTexture (width, height);
 		}
 
+		// Unity returns it to its pool; here the collector takes it
+		public static void ReleaseTemporary (RenderTexture temp) {
+		}
+
 		// a hint to the GPU in Unity
 		public void DiscardContents () {
 		}

@@ -9,7 +9,7 @@ namespace UnityEngine {
 		public string name;
 
 		public static void Destroy (Object obj) {
-			((GameObject)obj).transform.Detach ();
+			(obj as GameObject)?.transform.Detach (); //other objects are left to the collector
 		}
 	}
 
