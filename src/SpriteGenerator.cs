@@ -434,10 +434,10 @@ public class SpriteGenerator : MonoBehaviour {
 		// restores the saved value.
 		if (isContinue) {
 			dificult = PlayerPrefs.GetInt (selectedImage + "LastDiff");
-			timer = TimeSpan.FromSeconds (PlayerPrefs.GetInt (selectedImage + "LastTimer") - 1);
+			timer = TimeSpan.FromSeconds (PlayerPrefs.GetInt (selectedImage + "LastTimer")) - oneSecond;
 		} else {
 			dificult = Mathf.RoundToInt (Mathf.Sqrt (diffSlider.value));
-			timer = new TimeSpan (0, 0, -1);
+			timer = -oneSecond;
 		}
 
 		// The first tick fires immediately and shows the loaded time, so the timer starts one second
